@@ -160,7 +160,7 @@ public class BrandManager : MonoBehaviour
 
     private IEnumerator getBrandInfomation()
     {
-        WWW w = new WWW("http://203.0.113.10/upload/search_json.php?brand&store_id=" + ExternalShopManager.GetShopID());
+        WWW w = new WWW("http://" + ExternalShopManager.ServerAddress + "/upload/search_json.php?brand&store_id=" + ExternalShopManager.GetShopID());
         yield return w;
 
         // Expects a top-level object whose BrandInfoList array holds the brands.

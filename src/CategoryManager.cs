@@ -185,7 +185,7 @@ public class CategoryManager : MonoBehaviour
 
     private IEnumerator getCategoryInfomation()
     {
-        WWW w = new WWW("http://203.0.113.10/upload/search_json.php?cat&store_id=" + ExternalShopManager.GetShopID());
+        WWW w = new WWW("http://" + ExternalShopManager.ServerAddress + "/upload/search_json.php?cat&store_id=" + ExternalShopManager.GetShopID());
         yield return w;
 
         // Expects an object with a CategoryInfoList array.
