@@ -8,7 +8,18 @@ namespace UnityEngine
 {
     public class Object
     {
-        public string name { get; set; }
+        private string _name;
+        private bool _destroyed;
+
+
+        /// <summary>
+        /// A destroyed object can't be read, as in the engine.
+        /// </summary>
+        public string name
+        {
+            get { return _destroyed ? throw new System.InvalidOperationException("The " + GetType().Name + " has been destroyed") : _name; }
+            set { _name = value; }
+        }
 
 
         public static T Instantiate<T>(T original) where T : Object
@@ -37,6 +48,7 @@ namespace UnityEngine
 
         internal virtual void destroy()
         {
+            _destroyed = true;
         }
     }
 
@@ -120,6 +132,7 @@ namespace UnityEngine
 
         internal override void destroy()
         {
+            base.destroy();
             transform.SetParent(null);
 
             UI.Toggle toggle = GetComponent<UI.Toggle>();
@@ -175,6 +188,14 @@ namespace UnityEngine
             while(routine.MoveNext())
             {
             }
+        }
+
+
+        /// <summary>
+        /// Nothing is left to stop, since every routine has run to its end.
+        /// </summary>
+        public void StopAllCoroutines()
+        {
         }
     }
 }
