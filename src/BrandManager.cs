@@ -133,6 +133,12 @@ public class BrandManager : MonoBehaviour
 
     private void onShopChanged()
     {
+        // The chosen brand belongs to the old shop, and its logo is destroyed with the old toggles.
+        if(_selectedtBrandID != string.Empty)
+        {
+            ResetSelection();
+        }
+
         refreshBrands();
     }
 
@@ -143,12 +149,18 @@ public class BrandManager : MonoBehaviour
     /// </summary>
     private void refreshBrands()
     {
+        // A fetch still running for the old shop would append to the lists below.
+        StopAllCoroutines();
+
         _brandList.Clear();
         foreach(var e in _brandLogoList)
         {
-            // Logos that came from DefaultTexture are in this list as well and get destroyed along
-            // with the downloaded ones.
-            DestroyImmediate(e);
+            // Logos that came from DefaultTexture are in this list as well; the shared texture is
+            // kept and only the downloaded ones are destroyed.
+            if(e != DefaultTexture)
+            {
+                DestroyImmediate(e);
+            }
         }
         _brandLogoList.Clear();
 

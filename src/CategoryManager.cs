@@ -253,6 +253,9 @@ public class CategoryManager : MonoBehaviour
 
     private void refreshCategory()
     {
+        // A fetch still running for the old shop would append to the lists below.
+        StopAllCoroutines();
+
         // The list and icons are cleared before the new fetch so that indices line up when icons
         // are appended again.
         _categoryList.Clear();
@@ -283,6 +286,13 @@ public class CategoryManager : MonoBehaviour
 
     private void onShopChanged()
     {
+        // The chosen category belongs to the old shop, and its icon is destroyed with the old
+        // toggles.
+        if(_selectedCategoryID != string.Empty)
+        {
+            ResetSelection();
+        }
+
         refreshCategory();
     }
 

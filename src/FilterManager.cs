@@ -24,6 +24,8 @@ public class FilterManager : MonoBehaviour
     /// </summary>
     public void OnBeginFilter()
     {
+        // A search still running for older choices would otherwise land after this one.
+        StopAllCoroutines();
         StartCoroutine(getModelInformation());
     }
 

@@ -34,6 +34,10 @@ public class AppTests
         scene.Act("shop 2");
         Assert.Equal(new[] { "14 白鹭 " + images + "brand14.png", "15 松石 " + images + "brand15.png" }, entries(scene.Brand.ParentPanel));
         Assert.Equal(new[] { "23 儿童镜 " + images + "category23.png" }, entries(scene.Category.ParentPanel));
+
+        // The brand without a logo keeps the shared default one.
+        scene.Act("shop 1");
+        Assert.Equal("12 远山 DefaultTexture", entries(scene.Brand.ParentPanel)[1]);
     }
 
 
@@ -59,6 +63,12 @@ public class AppTests
         Assert.Equal("全部", scene.Brand.SelectedBrandName.text);
         Assert.Same(Texture2D.whiteTexture, scene.Brand.SelectedBrandImage.texture);
         Assert.Equal(0.0f, scene.Brand.ResetSelectionButton.alpha);
+
+        // Another shop clears the choice, whose toggle and logo are gone.
+        scene.Act("brand 11");
+        scene.Act("shop 2");
+        Assert.Equal("", scene.Brand.GetSelectedBrand());
+        Assert.Same(Texture2D.whiteTexture, scene.Brand.SelectedBrandImage.texture);
     }
 
 
@@ -77,6 +87,12 @@ public class AppTests
         Assert.Equal("全部", scene.Category.SelectedCategoryName.text);
         Assert.False(scene.Category.CategoryToggleGroup.AnyTogglesOn());
         Assert.Equal(0.0f, scene.Category.ResetSelectionButton.alpha);
+
+        // Another shop clears the choice, whose toggle and icon are gone.
+        scene.Act("category 22");
+        scene.Act("shop 2");
+        Assert.Equal("", scene.Category.GetSelectedCategory());
+        Assert.Same(Texture2D.whiteTexture, scene.Category.SelectedCategoryImage.texture);
     }
 
 
