@@ -207,7 +207,7 @@ public class BrandManager : MonoBehaviour
 
         // Position index of each row; it is also the logo index and is incremented at the logo
         // assignment.
-        int tag = 0;
+        int row = 0;
 
         foreach(var e in _brandList)
         {
@@ -216,13 +216,13 @@ public class BrandManager : MonoBehaviour
             button.GetComponent<RectTransform>().sizeDelta = new Vector2(635 * _scalerWidth, 130 * _scalerHeight);
             // Rows are 130 high with a 3 gap, so row n sits at -133*n; for 4 brands the panel is
             // 532 high.
-            button.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -133 * tag);
+            button.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -133 * row);
 
 
             // The toggle's GameObject name carries the brand ID that onBrandSelect reads back.
             button.name = e.Brand_ID;
             button.transform.FindChild("Label").GetComponent<Text>().text = e.Brand_Name;
-            button.transform.FindChild("PanelLogo").GetComponentInChildren<RawImage>().texture = _brandLogoList[tag++];
+            button.transform.FindChild("PanelLogo").GetComponentInChildren<RawImage>().texture = _brandLogoList[row++];
             button.transform.FindChild("PanelLogo").GetComponent<RectTransform>().sizeDelta = new Vector2(160 * _scalerWidth, 80 * _scalerHeight);
             button.transform.FindChild("PanelLogo").FindChild("RawImage").GetComponent<RectTransform>().sizeDelta = new Vector2(183 * _scalerWidth, 150 * _scalerHeight);
             button.transform.FindChild("Label").GetComponent<RectTransform>().sizeDelta = new Vector2(300 * _scalerWidth, 130 * _scalerHeight);

@@ -219,7 +219,7 @@ public class CategoryManager : MonoBehaviour
         // Adjust Parent Panel height.
         ParentPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(ParentPanel.GetComponent<RectTransform>().sizeDelta.x, _categoryList.Count * 133);
 
-        int tag = 0;
+        int row = 0;
 
         foreach(var e in _categoryList)
         {
@@ -227,14 +227,14 @@ public class CategoryManager : MonoBehaviour
 
             button.transform.SetParent(ParentPanel.transform);
             button.GetComponent<RectTransform>().sizeDelta = new Vector2(635 * _scalerWidth, 130 * _scalerHeight);
-            button.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -133 * tag);
+            button.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -133 * row);
 
 
             // The name stores the category ID, which onSelectCategory copies into
             // _selectedCategoryID.
             button.name = e.Category_Id;
             button.transform.FindChild("Label").GetComponent<Text>().text = e.Category_Name;
-            button.transform.FindChild("PanelLogo").GetComponentInChildren<RawImage>().texture = _categoryIconList[tag++];
+            button.transform.FindChild("PanelLogo").GetComponentInChildren<RawImage>().texture = _categoryIconList[row++];
             button.transform.FindChild("PanelLogo").GetComponent<RectTransform>().sizeDelta = new Vector2(160 * _scalerWidth, 80 * _scalerHeight);
             button.transform.FindChild("PanelLogo").FindChild("RawImage").GetComponent<RectTransform>().sizeDelta = new Vector2(183 * _scalerWidth, 86 * _scalerHeight);
             button.transform.FindChild("Label").GetComponent<RectTransform>().sizeDelta = new Vector2(300 * _scalerWidth, 130 * _scalerHeight);

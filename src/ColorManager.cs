@@ -57,11 +57,11 @@ public class ColorManager : MonoBehaviour
         // Height is 100 per item plus 6 between items; for 3 colours that is 300 + 12 = 312.
         ParentPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(300,  100 * modelInfoList.Count + 6 * (modelInfoList.Count - 1));
 
-        int tag = 0;
+        int index = 0;
 
         foreach(var e in modelInfoList)
         {
-            creatIcon(e.Color, tag++);
+            creatIcon(e.Color, index++);
         }
     }
 
@@ -104,9 +104,9 @@ public class ColorManager : MonoBehaviour
     {
         // The count is taken first and child 0 is destroyed each pass; DestroyImmediate removes it
         // at once, so the next child moves to index 0.
-        int t = ParentPanel.transform.childCount;
+        int childCount = ParentPanel.transform.childCount;
 
-        for(int i = 0; i < t; ++i)
+        for(int i = 0; i < childCount; ++i)
         {
             DestroyImmediate(ParentPanel.transform.GetChild(0).gameObject);
         }
