@@ -28,7 +28,7 @@ public class BrandManager : MonoBehaviour
     private List<BrandInfo> _brandList = new List<BrandInfo>();
     private List<Texture2D> _brandLogoList = new List<Texture2D>();
     private List<GameObject> _brandsToggles = new List<GameObject>();
-    private string _selectedtBrandID = string.Empty;
+    private string _selectedBrandID = string.Empty;
 
     private float _scalerWidth = 1.0f;
     private float _scalerHeight = 1.0f;
@@ -39,7 +39,7 @@ public class BrandManager : MonoBehaviour
     public void ResetSelection()
     {
         // An empty ID means no brand filter; GetSelectedBrand returns this value to the filter.
-        _selectedtBrandID = string.Empty;
+        _selectedBrandID = string.Empty;
         SelectedBrandName.text = "全部";
         hideResetSelectionButton();
         SelectedBrandImage.texture = Texture2D.whiteTexture;
@@ -107,7 +107,7 @@ public class BrandManager : MonoBehaviour
 
     public string GetSelectedBrand()
     {
-        return _selectedtBrandID;
+        return _selectedBrandID;
     }
 
 
@@ -134,7 +134,7 @@ public class BrandManager : MonoBehaviour
     private void onShopChanged()
     {
         // The chosen brand belongs to the old shop, and its logo is destroyed with the old toggles.
-        if(_selectedtBrandID != string.Empty)
+        if(_selectedBrandID != string.Empty)
         {
             ResetSelection();
         }
@@ -145,7 +145,7 @@ public class BrandManager : MonoBehaviour
 
     /// <summary>
     /// Order matters: old brands, logos and toggles are cleared before the new request starts,
-    /// because downloadlogo appends logos by index to match _brandList.
+    /// because downloadLogo appends logos by index to match _brandList.
     /// </summary>
     private void refreshBrands()
     {
@@ -166,11 +166,11 @@ public class BrandManager : MonoBehaviour
 
         deleteBrandToggle();
 
-        StartCoroutine(getBrandInfomation());
+        StartCoroutine(getBrandInformation());
     }
 
 
-    private IEnumerator getBrandInfomation()
+    private IEnumerator getBrandInformation()
     {
         WWW w = new WWW("http://" + ExternalShopManager.ServerAddress + "/upload/search_json.php?brand&store_id=" + ExternalShopManager.GetShopID());
         yield return w;
@@ -178,8 +178,8 @@ public class BrandManager : MonoBehaviour
         // Expects a top-level object whose BrandInfoList array holds the brands.
         BrandInfoWrapper wrapper = JsonUtility.FromJson<BrandInfoWrapper>(w.text);
         _brandList.AddRange(wrapper.BrandInfoList);
-        // Logos are fetched only after the list is filled, since downloadlogo walks _brandList.
-        StartCoroutine(downloadlogo());
+        // Logos are fetched only after the list is filled, since downloadLogo walks _brandList.
+        StartCoroutine(downloadLogo());
     }
 
 
@@ -251,7 +251,7 @@ public class BrandManager : MonoBehaviour
             {
                 if(e.GetComponent<Toggle>().isOn)
                 {
-                    _selectedtBrandID = e.name;
+                    _selectedBrandID = e.name;
                     SelectedBrandImage.texture = e.transform.FindChild("PanelLogo").GetComponentInChildren<RawImage>().texture;
                     SelectedBrandName.text = e.transform.FindChild("Label").GetComponent<Text>().text;
 
@@ -299,7 +299,7 @@ public class BrandManager : MonoBehaviour
     /// Downloads are sequential, one per yield, so _brandLogoList keeps the same order as
     /// _brandList.
     /// </summary>
-    private IEnumerator downloadlogo()
+    private IEnumerator downloadLogo()
     {
         
         for(int i = 0; i < _brandList.Count; ++i)

@@ -183,7 +183,7 @@ public class CategoryManager : MonoBehaviour
     }
 
 
-    private IEnumerator getCategoryInfomation()
+    private IEnumerator getCategoryInformation()
     {
         WWW w = new WWW("http://" + ExternalShopManager.ServerAddress + "/upload/search_json.php?cat&store_id=" + ExternalShopManager.GetShopID());
         yield return w;
@@ -268,7 +268,7 @@ public class CategoryManager : MonoBehaviour
 
         deleteCategoryToggle();
 
-        StartCoroutine(getCategoryInfomation());
+        StartCoroutine(getCategoryInformation());
     }
 
 

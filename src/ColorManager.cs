@@ -61,7 +61,7 @@ public class ColorManager : MonoBehaviour
 
         foreach(var e in modelInfoList)
         {
-            creatIcon(e.Color, index++);
+            createIcon(e.Color, index++);
         }
     }
 
@@ -78,7 +78,7 @@ public class ColorManager : MonoBehaviour
 
 
 
-    private void creatIcon(string colorName, int infoIndex)
+    private void createIcon(string colorName, int infoIndex)
     {
         GameObject icon = Instantiate(IconPrefab);
         icon.transform.SetParent(ParentPanel.transform);
@@ -113,7 +113,7 @@ public class ColorManager : MonoBehaviour
     }
 
 
-    private void creatColorOption()
+    private void createColorOption()
     {
         
     }
